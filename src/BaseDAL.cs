@@ -9,9 +9,10 @@ using System.Data.Entity.Validation;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Reflection;
 using LinqKit;
+using LinqKit.Core;
 
 namespace NorthwindTest.DAL
 {
@@ -116,7 +117,7 @@ namespace NorthwindTest.DAL
                 return model;
             }
         }
-        public T Find(Expression<Func<T, string>> selector, Expression<Func<T, bool>> whereLambda)
+        public T Find(Expression<Func<T, object>> selector, Expression<Func<T, bool>> whereLambda)
         {
             using (C db = new C())
             {
