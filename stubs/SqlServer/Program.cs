@@ -10,9 +10,6 @@ using Microsoft.Data.Sqlite;
 TdsServer.Start(args.Length > 0 ? int.Parse(args[0]) : 1433, args.Length > 1 ? args[1] : "northwind.db");
 Thread.Sleep(Timeout.Infinite);
 
-/// <summary>
-/// TDS server over SQLite
-/// </summary>
 public static class TdsServer
 {
     static readonly byte[] Collation = { 9, 4, 0xD0, 0, 0x34 };
@@ -21,7 +18,7 @@ public static class TdsServer
     static readonly Dictionary<char, byte[]> Info = new Dictionary<char, byte[]>
     {
         ['i'] = new byte[] { 0x26, 4 }, ['h'] = new byte[] { 0x26, 2 }, ['b'] = new byte[] { 0x68, 1 },
-        ['r'] = new byte[] { 0x6D, 4 }, ['f'] = new byte[] { 0x6D, 8 }, ['m'] = new byte[] { 0x6E, 8 },
+        ['r'] = new byte[] { 0x6D, 4 }, ['m'] = new byte[] { 0x6E, 8 },
         ['d'] = new byte[] { 0x6F, 8 }, ['x'] = new byte[] { 0xA5, 0xFF, 0xFF },
         ['s'] = new byte[] { 0xE7, 0xFF, 0xFF }.Concat(Collation).ToArray()
     };
@@ -90,10 +87,6 @@ public static class TdsServer
                         Token(w, 0xE3, new byte[] { 4 }, Text("4096"), Text("4096"));
                         Token(w, 0xAD, new byte[] { 1, 0x73, 0x0B, 0, 3 }, Text("SqlServer"), new byte[] { 10, 50, 6, 0x40 });
                         Done(w, 0xFD, 0, 0);
-                    }
-                    else if (type == 6)
-                    {
-                        Done(w, 0xFD, 0x20, 0);
                     }
                     else
                     {
@@ -200,21 +193,19 @@ public static class TdsServer
             r.Read(m, 0, len - 1);
             return new decimal(BitConverter.ToInt32(m, 0), BitConverter.ToInt32(m, 4), BitConverter.ToInt32(m, 8), !positive, scale);
         }
-        if (t == 0x26 || t == 0x68 || t == 0x6D || t == 0x6E || t == 0x6F || t == 0x2A)
+        if (t == 0x26 || t == 0x68 || t == 0x6D || t == 0x2A)
         {
             int info = r.ReadByte();
             int n = r.ReadByte();
             if (n == 0) return null;
             var b = r.ReadBytes(n).Concat(new byte[8]).ToArray();
-            if (t == 0x26) return n == 1 ? b[0] : n == 2 ? BitConverter.ToInt16(b) : n == 4 ? BitConverter.ToInt32(b) : BitConverter.ToInt64(b);
+            if (t == 0x26) return n == 2 ? BitConverter.ToInt16(b) : n == 4 ? BitConverter.ToInt32(b) : BitConverter.ToInt64(b);
             if (t == 0x68) return b[0] != 0;
             if (t == 0x6D) return n == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
-            if (t == 0x2A) return DateTime.MinValue.AddDays(b[n - 3] | b[n - 2] << 8 | b[n - 1] << 16).AddTicks((BitConverter.ToInt64(b) & (1L << 8 * n - 24) - 1) * (long)Math.Pow(10, 7 - info));
-            if (t == 0x6E) return ((long)BitConverter.ToInt32(b) << 32 | BitConverter.ToUInt32(b, 4)) / 10000m;
-            return Epoch.AddDays(BitConverter.ToInt32(b)).AddTicks(BitConverter.ToUInt32(b, 4) * 100000L / 3);
+            return DateTime.MinValue.AddDays(b[n - 3] | b[n - 2] << 8 | b[n - 1] << 16).AddTicks((BitConverter.ToInt64(b) & (1L << 8 * n - 24) - 1) * (long)Math.Pow(10, 7 - info));
         }
         int max = r.ReadUInt16();
-        if (t != 0xA5 && t != 0xAD) r.ReadBytes(5);
+        if (t != 0xA5) r.ReadBytes(5);
         byte[] data;
         if (max == 0xFFFF)
         {
@@ -229,12 +220,9 @@ public static class TdsServer
             if (len == 0xFFFF) return null;
             data = r.ReadBytes(len);
         }
-        return t == 0xA5 || t == 0xAD ? data : Encoding.Unicode.GetString(data);
+        return t == 0xA5 ? data : Encoding.Unicode.GetString(data);
     }
 
-    /// <summary>
-    /// 把T-SQL语句译成SQLite语句
-    /// </summary>
     static string Translate(string s)
     {
         s = Regex.Replace(s, @"(?<![\w'])N'", "'");
@@ -253,9 +241,6 @@ public static class TdsServer
         return s;
     }
 
-    /// <summary>
-    /// 逐句执行，写出结果集与影响行数；SQLite拒绝时写出ERROR并返回false
-    /// </summary>
     static bool Run(SqliteConnection db, string sql, List<(string, object)> ps, BinaryWriter w, byte done)
     {
         foreach (string statement in Regex.Split(sql, @";(?=(?:[^']*'[^']*')*[^']*$)|\r?\n(?=SELECT\b)"))
@@ -302,7 +287,7 @@ public static class TdsServer
             string name = reader.GetName(i);
             string type = types[i].ToLowerInvariant();
             kinds[i] = type == "int" || type == "integer" ? 'i' : type == "smallint" ? 'h' : type == "bit" ? 'b' : type == "real" ? 'r'
-                : type == "float" ? 'f' : type == "money" ? 'm' : type == "datetime" ? 'd' : type == "image" || type == "blob" ? 'x' : 's';
+                : type == "money" ? 'm' : type == "datetime" ? 'd' : type == "image" || type == "blob" ? 'x' : 's';
             if (kinds[i] == 'i' && Regex.IsMatch(statement, @"as bit\)( END)? AS \[" + Regex.Escape(name) + @"\]", RegexOptions.IgnoreCase)) kinds[i] = 'b';
             w.Write(0);
             w.Write((ushort)1);
@@ -327,7 +312,6 @@ public static class TdsServer
                 else if (k == 'h') w.Write(Convert.ToInt16(v));
                 else if (k == 'b') w.Write(Convert.ToByte(v));
                 else if (k == 'r') w.Write(Convert.ToSingle(v));
-                else if (k == 'f') w.Write(Convert.ToDouble(v));
                 else if (k == 'm')
                 {
                     long money = (long)(Convert.ToDecimal(v, CultureInfo.InvariantCulture) * 10000);
