@@ -119,6 +119,8 @@ namespace NorthwindTest.DAL
         }
         public T Find(Expression<Func<T, object>> selector, Expression<Func<T, bool>> whereLambda)
         {
+            var member = (selector.Body as UnaryExpression)?.Operand ?? selector.Body;
+            if (member is MemberExpression m && m.Expression == selector.Parameters[0]) return Find(m.Member.Name, whereLambda);
             using (C db = new C())
             {
                 IQueryable result = db.Set<T>().Where(whereLambda).Select(selector).Take(1);
@@ -183,6 +185,7 @@ namespace NorthwindTest.DAL
         {
             if (string.IsNullOrWhiteSpace(sortString))
                 throw new Exception("分页查询必须提供一个排序键");
+            if (pageIndex <= 0) pageIndex = 1;
             using (C db = new C())
             {
                 int star = (pageIndex - 1) * pageSize;
@@ -240,7 +243,7 @@ namespace NorthwindTest.DAL
                         }
                         list.Add(ht);
                     }
-                    if (reader.NextResult() && reader.Read()) total = (int)reader[0];
+                    if (reader.NextResult() && reader.Read() && !reader.IsDBNull(0)) total = Convert.ToInt32(reader[0]);
                     reader.Close();
                     reader.Dispose();
                 }
@@ -389,6 +392,11 @@ namespace NorthwindTest.DAL
             using (var db = new C())
             {
                 var item = db.Set<T>().Find(keyValues);
+                if (item == null)
+                {
+                    strLastErr = string.Format("没有找到主键值={0}记录", string.Join(",", keyValues));
+                    return false;
+                }
                 db.Set<T>().Attach(item);
                 db.Entry<T>(item).State = EntityState.Deleted;
                 try
@@ -499,7 +507,7 @@ namespace NorthwindTest.DAL
         {
             using (C db = new C())
             {
-                IQueryable<T> result = db.Set<T>().Where(conditionLinq);
+                IQueryable<T> result = string.IsNullOrEmpty(conditionLinq) ? db.Set<T>() : db.Set<T>().Where(conditionLinq);
                 if (!string.IsNullOrEmpty(order))
                 {
                     result = result.OrderBy(order);

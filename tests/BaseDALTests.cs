@@ -83,6 +83,7 @@ namespace NorthwindTest.Tests
             Assert.Equal(("Chai", 18m, (short?)null), (p.ProductName, p.UnitPrice, p.UnitsInStock));
             p = products.Find(x => new { x.ProductName }, x => x.ProductID == id);
             Assert.Equal(("Chai", (decimal?)null), (p.ProductName, p.UnitPrice));
+            Assert.Equal("Chai", products.Find(x => x.ProductName, x => x.ProductID == id).ProductName);
         }
 
         [Fact]
@@ -135,6 +136,7 @@ namespace NorthwindTest.Tests
             var list = AddProducts();
             int? c = list[0].CategoryID;
             Assert.True(products.Delete(list[0].ProductID));
+            Assert.False(products.Delete(list[0].ProductID));
             Assert.Equal(1, products.Delete(list[1].ProductID.ToString()));
             Assert.Equal(1, products.Delete(list[2].ProductID + ",999999"));
             Assert.Equal(0, products.Count(p => p.CategoryID == c));
