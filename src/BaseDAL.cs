@@ -188,11 +188,11 @@ namespace NorthwindTest.DAL
             if (pageIndex <= 0) pageIndex = 1;
             using (C db = new C())
             {
-                int star = (pageIndex - 1) * pageSize;
+                int start = (pageIndex - 1) * pageSize;
                 var q = whereLambda != null ? db.Set<T>().AsExpandable().Where(whereLambda) : db.Set<T>().AsExpandable();
                 total = q.Count();
                 q = q.OrderBy(sortString);
-                q = star == 0 ? q.Take(pageSize) : q.Skip(star).Take(pageSize);
+                q = start == 0 ? q.Take(pageSize) : q.Skip(start).Take(pageSize);
                 return q.ToList();
             }
         }
@@ -345,16 +345,16 @@ namespace NorthwindTest.DAL
         /// 更新指定键
         /// </summary>
         /// <param name="model"></param>
-        /// <param name="editKes"></param>
+        /// <param name="editKeys"></param>
         /// <returns></returns>
-        public virtual bool Update(T model, string[] editKes)
+        public virtual bool Update(T model, string[] editKeys)
         {
             if (model == null)
             {
                 strLastErr = "要修改的对象为null";
                 return false;
             }
-            if (editKes == null || editKes.Length == 0)
+            if (editKeys == null || editKeys.Length == 0)
             {
                 strLastErr = "必须指定要修改的属性集合";
                 return false;
@@ -363,9 +363,9 @@ namespace NorthwindTest.DAL
             {
                 var temp = db.Entry<T>(model);
                 temp.State = EntityState.Unchanged; //必须先初始化状态
-                for (int i = 0; i < editKes.Length; i++)
+                for (int i = 0; i < editKeys.Length; i++)
                 {
-                    temp.Property(editKes[i]).IsModified = true;
+                    temp.Property(editKeys[i]).IsModified = true;
                 }
                 try
                 {

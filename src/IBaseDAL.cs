@@ -24,7 +24,7 @@ namespace NorthwindTest.IDAL
         bool Add(T model);
         bool Add(IList<T> list);
         bool Update(T model);
-        bool Update(T model, string[] editKes);
+        bool Update(T model, string[] editKeys);
         bool Delete(params object[] keyValues);
         int Delete(string ids);
         IList<T> GetList(string conditionLinq);
